@@ -33,6 +33,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The components of that type on every active object, in creation order.</summary>
+        public static T[] FindObjectsOfType<T>() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+
         public static void DontDestroyOnLoad(Object obj)
         {
             (obj as GameObject ?? (obj as Component).gameObject).persistent = true;
@@ -54,6 +57,7 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
+        public static GameObject Find(string name) => Engine.objects.Find(g => g.name == name && g.activeInHierarchy);
         public bool activeSelf => active;
         public bool activeInHierarchy => active && Engine.objects.Contains(this) && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string tag) => this.tag == tag;
@@ -202,6 +206,7 @@ namespace UnityEngine
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<(MonoBehaviour owner, string method, double time)> invokes = new List<(MonoBehaviour, string, double)>();
+        internal static List<Action> callbacks = new List<Action>();
         internal static bool loading;
         internal static int frameCount;
         internal static int pendingScene = -1;
@@ -211,7 +216,7 @@ namespace UnityEngine
         /// persistentDataPath (and so PlayerPrefs) at a folder.</summary>
         public static void Reset(string dataPath, int seed)
         {
-            objects.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
+            objects.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear(); callbacks.Clear();
             pendingScene = -1; frameCount = 0;
             Time.clock = Time.realClock = 0; Time.timeScale = 1; Application.targetFrameRate = -1;
             Application.persistentDataPath = dataPath; Application.quit = false; PlayerPrefs.Reload();
@@ -219,6 +224,7 @@ namespace UnityEngine
             Physics2D.pairs.Clear(); Camera.main.visible.Clear();
             Analytics.AnalyticsEvent.events.Clear();
             Monetization.Monetization.Reset();
+            Purchasing.Store.paid = false;
         }
 
         public static void LoadScene(int index)
@@ -269,7 +275,7 @@ namespace UnityEngine
         }
 
         /// <summary>One frame of 1/targetFrameRate seconds (30 when unset): physics, Start, Update,
-        /// Invoke, coroutines, visibility, end of frame, then a pending scene load.</summary>
+        /// service callbacks, Invoke, coroutines, visibility, end of frame, then a pending scene load.</summary>
         public static void Frame()
         {
             float dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
@@ -292,6 +298,9 @@ namespace UnityEngine
             {
                 if (script.started && script.gameObject.activeInHierarchy) script.Send("Update");
             }
+            List<Action> due = callbacks.ToList();
+            callbacks.Clear();
+            due.ForEach(callback => callback());
             foreach (var invoke in invokes.OrderBy(i => i.time).ToList())
             {
                 if (Time.clock >= invoke.time - 1e-6 && invokes.Remove(invoke)) invoke.owner.Send(invoke.method);

@@ -1,8 +1,8 @@
 // Stand-ins for what lies outside the scripts: scene loading (UnityEngine.SceneManagement), Unity
 // Analytics (UnityEngine.Analytics: each event is a log line, kept for tests), Unity Ads
-// (UnityEngine.Monetization: an ad plays at once and finishes, or ends with the result a test
-// sets) and the Android bridge (AndroidJavaClass/AndroidJavaObject record the calls made on them;
-// startActivity logs the intent built).
+// (UnityEngine.Monetization: an ad plays at once and its callback comes in the next frame with
+// Finished, or with the result a test sets) and the Android bridge (AndroidJavaClass and
+// AndroidJavaObject record the calls made on them; startActivity logs the intent built).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,8 +72,10 @@ namespace UnityEngine.Monetization
     {
         public void Show(ShowAdCallbacks callbacks)
         {
-            Debug.Log("Ad shown: " + placementId + ", " + Monetization.result);
-            callbacks.finishCallback?.Invoke(Monetization.result);
+            // The ad ends after Show returns: its callback comes in the next frame.
+            ShowResult result = Monetization.result;
+            Debug.Log("Ad shown: " + placementId + ", " + result);
+            Engine.callbacks.Add(() => callbacks.finishCallback?.Invoke(result));
         }
     }
 
