@@ -129,8 +129,17 @@ public static class Scenes
         GameManager game = Obj("Game Manager").AddComponent<GameManager>();
         GamePanelsControl panels = Obj("Game Panels").AddComponent<GamePanelsControl>();
 
+        Obj("Wave Control").AddComponent<WaveControl>();
+        PlaceItem placeItem = Obj("Place Item").AddComponent<PlaceItem>();
+
         GameObject hud = Obj("HUD");
-        Button pause = Btn("Pause", hud, () => { audio.PlayButtonFx(); panels.ControlPausePanel(true); game.PauseUnpause(); });
+        Button[] hudButtons =
+        {
+            Btn("Pause", hud, () => { audio.PlayButtonFx(); panels.ControlPausePanel(true); game.PauseUnpause(); }),
+            Btn("Place Barrel", hud, () => placeItem.SelectItem(0)),
+            Btn("Place Meat", hud, () => placeItem.SelectItem(1)),
+            Btn("Place Tnt", hud, () => placeItem.SelectItem(2)),
+        };
 
         GameObject pausePanel = Obj("Pause Panel");
         Button[] pauseButtons =
@@ -172,13 +181,15 @@ public static class Scenes
         {
             Add<Barrel>(Pooled(2, "Barrel", "Barrel", 1, 1), ("_barrelPlaced", Clip("barrel placed")));
             Add<Meat>(Pooled(3, "Meat", "Meat", 0.8f, 0.8f), ("_meatPlaced", Clip("meat placed")), ("_meatEaten", Clip("meat eaten")));
-            Pooled(4, "Tnt", "Tnt", 0.8f, 0.8f).AddComponent<Animator>();
+            GameObject tnt = Pooled(4, "Tnt", "Tnt", 0.8f, 0.8f);
+            GameObject explosion = Obj("Explosion", tnt, false, "Explosion");
+            explosion.AddComponent<BoxCollider2D>().size = new Vector2(3, 3);
+            Add<Tnt>(tnt, ("_tntPlaced", Clip("tnt placed")), ("_tntExplosion", Clip("explosion")), ("_explosion", explosion));
             Add<Brain>(Pooled(10, "Brain", "Brain", 0.6f, 0.6f), ("_pickBrainSound", Clip("brain picked")));
         }
         for (int i = 0; i < 10; i++) Obj("Blood", pool[9], false).AddComponent<Blood>();
         PoolControl poolControl = Add<PoolControl>(pools, ("_pools", pool.Select(p => p.transform).ToArray()));
 
-        PlaceItem placeItem = Obj("Place Item").AddComponent<PlaceItem>();
         GameObject dummy = Obj("Dummy");
         dummy.AddComponent<BoxCollider2D>();
         Add<DummyItem>(dummy, ("_placeItemManager", placeItem));
@@ -196,7 +207,7 @@ public static class Scenes
             ("_gameOverSound", Clip("game over")), ("_reviveButton", gameOverButtons[0].gameObject), ("_gameTitle", title));
         Add<GamePanelsControl>(panels.gameObject, ("_pausePanel", pausePanel.AddComponent<Animator>()), ("_pauseButtons", pauseButtons),
             ("_gameOverPanel", gameOverPanel.AddComponent<Animator>()), ("_gameOverButtons", gameOverButtons), ("_count", Clip("count")),
-            ("_mainScreenButtons", new[] { pause }), ("_audioManager", audio), ("_fadeScreenControl", fade), ("_statsTexts", stats));
+            ("_mainScreenButtons", hudButtons), ("_audioManager", audio), ("_fadeScreenControl", fade), ("_statsTexts", stats));
 
         Popup();
     }

@@ -91,6 +91,7 @@ public class GameManager : MonoBehaviour
     void Update()
     {
         OnBackButtonPressed();
+        OnTouch();
     }
 
     #endregion
@@ -162,6 +163,26 @@ public class GameManager : MonoBehaviour
             {
                 PauseUnpause();
                 _gamePanelsControl.ControlPausePanel(false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A touch in play smashes the zombie or picks the brain under it; it is ignored while paused,
+    /// after game over and while an item is being placed.
+    /// </summary>
+    void OnTouch()
+    {
+        if (Input.GetMouseButtonDown(0) && !isPaused && !isDead && !placeItem._waitingForPlace)
+        {
+            Collider2D touched = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+            if (touched != null && touched.CompareTag("Enemy"))
+            {
+                touched.GetComponent<EnemyAI>().Damage(false);
+            }
+            else if (touched != null && touched.CompareTag("Brain"))
+            {
+                touched.GetComponent<Brain>().PickBrain();
             }
         }
     }

@@ -91,14 +91,15 @@ namespace UnityEngine
             }
             HashSet<(Collider2D, Collider2D)> before = pairs;
             pairs = now;
-            foreach (var (a, b) in before.Where(p => !now.Contains(p)).ToList()) Send("OnTriggerExit2D", a, b);
-            foreach (var (a, b) in now.Where(p => !before.Contains(p)).ToList()) Send("OnTriggerEnter2D", a, b);
+            foreach (var (a, b) in before.Where(p => !now.Contains(p)).ToList()) Send("OnTriggerExit2D", a, b, true);
+            foreach (var (a, b) in now.Where(p => !before.Contains(p)).ToList()) Send("OnTriggerEnter2D", a, b, false);
         }
 
-        static void Send(string message, Collider2D a, Collider2D b)
+        /// <summary>An exit also reaches the object that was just deactivated.</summary>
+        static void Send(string message, Collider2D a, Collider2D b, bool exit)
         {
-            if (a.gameObject.activeInHierarchy) foreach (MonoBehaviour script in a.gameObject.Scripts) script.Send(message, b);
-            if (b.gameObject.activeInHierarchy) foreach (MonoBehaviour script in b.gameObject.Scripts) script.Send(message, a);
+            if (exit || a.gameObject.activeInHierarchy) foreach (MonoBehaviour script in a.gameObject.Scripts) script.Send(message, b);
+            if (exit || b.gameObject.activeInHierarchy) foreach (MonoBehaviour script in b.gameObject.Scripts) script.Send(message, a);
         }
     }
 

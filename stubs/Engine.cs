@@ -252,6 +252,7 @@ namespace UnityEngine
             objects.Remove(go);
             coroutines.RemoveAll(c => c.owner.gameObject == go);
             invokes.RemoveAll(i => i.owner.gameObject == go);
+            Physics2D.pairs.RemoveWhere(p => p.Item1.gameObject == go || p.Item2.gameObject == go);
         }
 
         internal static void Enable(MonoBehaviour script)
