@@ -62,9 +62,7 @@ namespace UnityEngine
     {
         internal static double clock, realClock;
         public static float timeScale = 1;
-        public static float deltaTime, unscaledDeltaTime;
-        public static float time => (float)clock;
-        public static float realtimeSinceStartup => (float)realClock;
+        public static float deltaTime;
     }
 
     public enum KeyCode { None, Escape }

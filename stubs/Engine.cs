@@ -281,7 +281,6 @@ namespace UnityEngine
         {
             float dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
             frameCount++;
-            Time.unscaledDeltaTime = dt;
             Time.realClock += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.clock += Time.deltaTime;

@@ -9,17 +9,11 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public class AsyncOperation { }
-
     public static class SceneManager
     {
         /// <summary>At the frame's end every object not kept by DontDestroyOnLoad goes, and the
         /// builder the host registered in Engine.scenes builds the scene.</summary>
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            Engine.pendingScene = sceneBuildIndex;
-            return new AsyncOperation();
-        }
+        public static void LoadSceneAsync(int sceneBuildIndex) => Engine.pendingScene = sceneBuildIndex;
     }
 }
 
