@@ -47,7 +47,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public readonly Transform transform;
         internal readonly List<Component> components = new List<Component>();
-        internal bool active = true, persistent;
+        internal bool active = true, persistent, destroyed;
 
         public GameObject(string name = "GameObject")
         {
@@ -59,7 +59,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.objects.Find(g => g.name == name && g.activeInHierarchy);
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && Engine.objects.Contains(this) && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string tag) => this.tag == tag;
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         internal IEnumerable<MonoBehaviour> Scripts => components.OfType<MonoBehaviour>().ToList();
@@ -249,6 +249,7 @@ namespace UnityEngine
 
         internal static void Drop(GameObject go)
         {
+            go.destroyed = true;
             objects.Remove(go);
             coroutines.RemoveAll(c => c.owner.gameObject == go);
             invokes.RemoveAll(i => i.owner.gameObject == go);
