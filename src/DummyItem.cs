@@ -7,6 +7,8 @@ public class DummyItem : MonoBehaviour
 {
     [SerializeField]
     private PlaceItem _placeItemManager;
+    // Items and zombies the preview overlaps now.
+    private int _overlaps;
 
     void OnTriggerEnter2D(Collider2D other)
     {
@@ -15,6 +17,7 @@ public class DummyItem : MonoBehaviour
             other.CompareTag("Tnt") ||
             other.CompareTag("Enemy"))
         {
+            _overlaps++;
             _placeItemManager._overOtherItem = true;
         }
     }
@@ -26,9 +29,9 @@ public class DummyItem : MonoBehaviour
             other.CompareTag("Tnt") ||
             other.CompareTag("Enemy"))
         {
-            // One flag, not a count, so leaving any one overlapping object clears it even if
-            // another still overlaps.
-            _placeItemManager._overOtherItem = false;
+            // Cleared only once the preview has left every overlapping object.
+            _overlaps--;
+            _placeItemManager._overOtherItem = _overlaps > 0;
         }
     }
 }

@@ -317,7 +317,9 @@ public class GameManager : MonoBehaviour
         string imgPath = Path.Combine(Application.persistentDataPath, "lastScore.png");
 
         // CaptureScreenshot writes asynchronously to persistentDataPath, so this polls until the
-        // file exists. It retries every frame and loops forever if the file never appears.
+        // file exists. It retries every frame and loops forever if the file never appears. An
+        // earlier share's file is deleted first, so the poll waits for this capture.
+        File.Delete(imgPath);
         do 
         {
             ScreenCapture.CaptureScreenshot("lastScore.png");

@@ -179,11 +179,19 @@ namespace UnityEngine
     /// <summary>No renderer here: the screenshot is a blank 1x1 PNG written into persistentDataPath.</summary>
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename)
+        /// <summary>The image lands a tenth of a second later, as a device writes it in the background.</summary>
+        public static void CaptureScreenshot(string filename) => WriteAt(filename, Time.realClock + 0.1);
+
+        static void WriteAt(string filename, double due) => Engine.callbacks.Add(() =>
         {
+            if (Time.realClock < due - 1e-6)
+            {
+                WriteAt(filename, due);
+                return;
+            }
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename),
                 Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII="));
-        }
+        });
     }
 }

@@ -223,12 +223,22 @@ public class GameTests
         Host.Click("Share");
         Assert.Null(GameObject.Find("Revive"));
         Assert.NotNull(GameObject.Find("Game Title"));
-        Engine.Run(0.2f);
+        Play.Until(() => log.ToString().Contains("startActivity"), 1);
         Assert.True(File.Exists(Path.Combine(dir, "lastScore.png")));
         Assert.Contains("startActivity: android.content.Intent setAction(android.intent.action.SEND)", log.ToString());
         Assert.Contains("putExtra(android.intent.extra.STREAM, android.net.Uri(file://" + Path.Combine(dir, "lastScore.png") + "))", log.ToString());
         Assert.Contains("setType(image/png)", log.ToString());
         Assert.NotNull(GameObject.Find("Revive"));
         Assert.Null(GameObject.Find("Game Title"));
+
+        // A second share waits for its own capture, not the file the first one left.
+        string image = Path.Combine(dir, "lastScore.png");
+        Engine.Run(1);
+        File.SetLastWriteTimeUtc(image, new System.DateTime(2000, 1, 1));
+        log.GetStringBuilder().Clear();
+        Host.Click("Share");
+        Play.Until(() => log.ToString().Contains("startActivity"), 1);
+        Assert.Contains("startActivity", log.ToString());
+        Assert.True(File.GetLastWriteTimeUtc(image).Year > 2000);
     }
 }
