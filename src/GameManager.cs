@@ -105,15 +105,15 @@ public class GameManager : MonoBehaviour
         _items[2].text = DataManager.Instance.tnt.ToString();
     }
 
-    public void SetScore(int i, bool add)
+    public void SetScore(int points, bool add)
     {
         if (add)
         {
-            currentScore += i;
+            currentScore += points;
         }
         else
         {
-            currentScore = i;
+            currentScore = points;
         }
         
         _score.text = "SCORE " + currentScore;

@@ -100,14 +100,14 @@ public class GamePanelsControl : MonoBehaviour
     /// </summary>
     IEnumerator ShowStatsOnGameOver()
     {
-        foreach(Text z in _statsTexts)
+        foreach(Text statsText in _statsTexts)
         {
-            z.text = "0";
+            statsText.text = "0";
         }
 
-        foreach (Button y in _gameOverButtons)
+        foreach (Button button in _gameOverButtons)
         {
-            y.gameObject.SetActive(false);
+            button.gameObject.SetActive(false);
         }
 
         // Resets the colour because a previous showing may have left the high score green.
@@ -169,9 +169,9 @@ public class GamePanelsControl : MonoBehaviour
 
         yield return new WaitForSecondsRealtime(0.5f);
 
-        foreach (Button x in _gameOverButtons)
+        foreach (Button button in _gameOverButtons)
         {
-            x.gameObject.SetActive(true);
+            button.gameObject.SetActive(true);
             // Buttons stay hidden until every count ends, so none can be pressed mid-animation.
             yield return new WaitForSecondsRealtime(0.35f);
         }
