@@ -198,10 +198,10 @@ public class MenuManager : MonoBehaviour
     {
         if (_menuPanels[1].gameObject.activeSelf)
         {
-            _itemsTexts[0].text = (DataManager.Instance.brains).ToString();
-            _itemsTexts[1].text = (DataManager.Instance.meat).ToString();
-            _itemsTexts[2].text = (DataManager.Instance.barrels).ToString();
-            _itemsTexts[3].text = (DataManager.Instance.tnt).ToString();
+            _itemsTexts[0].text = DataManager.Instance.brains.ToString();
+            _itemsTexts[1].text = DataManager.Instance.meat.ToString();
+            _itemsTexts[2].text = DataManager.Instance.barrels.ToString();
+            _itemsTexts[3].text = DataManager.Instance.tnt.ToString();
 
             if (animate)
             {
